@@ -1,4 +1,5 @@
 using System.Reflection;
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 [assembly: AssemblyCompany(ThisAssembly.AssemblyCompany)]
 [assembly: AssemblyConfiguration(ThisAssembly.AssemblyConfiguration)]
@@ -9,6 +10,7 @@ using System.Reflection;
 [assembly: AssemblyVersion(ThisAssembly.AssemblyVersion)]
 [assembly: AssemblyFileVersion(ThisAssembly.AssemblyFileVersion)]
 [assembly: AssemblyInformationalVersion(ThisAssembly.AssemblyInformationalVersion)]
+[assembly: BootstrapperApplication(typeof(Quabenor.InstallerBootstrapper))]
 
 /// <summary>
 /// Attribute arguments must be compile-time constants, so these values are const strings.
