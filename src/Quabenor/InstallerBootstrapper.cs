@@ -138,6 +138,7 @@ namespace Quabenor
 
                 default:
                     this.Engine.Log(LogLevel.Error, "Unsupported action: " + this.Command.Action);
+                    this.exitCode = -1;
                     this.Fail();
                     return;
             }
@@ -223,6 +224,7 @@ namespace Quabenor
                 else
                 {
                     this.Engine.Log(LogLevel.Error, "This is a web installer, but the download and launch URLs could not be obtained.");
+                    this.exitCode = -1;
                     this.Fail();
                 }
             }
@@ -441,9 +443,17 @@ namespace Quabenor
                 QuabenorLaunchUrl, context.LaunchUrl, QuabenorDownloadToken, context.DownloadToken);
 
             this.Engine.Log(LogLevel.Standard, "Launching installer: " + tempFilePath + " " + launchArgs);
-            if (Process.Start(tempFilePath, launchArgs) == null)
+            try
             {
-                this.Engine.Log(LogLevel.Error, "Failed to launch installer.");
+                if (Process.Start(tempFilePath, launchArgs) == null)
+                {
+                    this.Engine.Log(LogLevel.Error, "Failed to launch installer.");
+                    return false;
+                }
+            }
+            catch (Win32Exception ex)
+            {
+                this.Engine.Log(LogLevel.Error, "Failed to launch installer: " + ex.Message);
                 return false;
             }
 
@@ -460,7 +470,8 @@ namespace Quabenor
             else
             {
                 this.ProgressText = "Failed.";
-                this.Engine.Quit(-1);
+                this.exitCode = -1;
+                this.Fail();
             }
         }
 
