@@ -327,23 +327,23 @@ namespace Quabenor
             Uri launchUrl = null;
             if (this.Engine.StringVariables.Contains(InstallerBootstrapper.QuabenorLaunchUrl))
             {
-                var keepUntilTimeSpace = this.Engine.StringVariables[InstallerBootstrapper.QuabenorLaunchUrl];
-                if (!string.IsNullOrWhiteSpace(keepUntilTimeSpace))
+                var launchUrlString = this.Engine.StringVariables[InstallerBootstrapper.QuabenorLaunchUrl];
+                if (!string.IsNullOrWhiteSpace(launchUrlString))
                 {
-                    if (!Uri.TryCreate(keepUntilTimeSpace, UriKind.Absolute, out launchUrl))
+                    if (!Uri.TryCreate(launchUrlString, UriKind.Absolute, out launchUrl))
                     {
-                        this.Engine.Log(LogLevel.Error, "Could not parse launch URL: " + keepUntilTimeSpace);
+                        this.Engine.Log(LogLevel.Error, "Could not parse launch URL: " + launchUrlString);
                     }
                 }
             }
 
-            string deviceToken = null;
+            string downloadToken = null;
             if (this.Engine.StringVariables.Contains(InstallerBootstrapper.QuabenorDownloadToken))
             {
-                deviceToken = this.Engine.StringVariables[InstallerBootstrapper.QuabenorDownloadToken];
+                downloadToken = this.Engine.StringVariables[InstallerBootstrapper.QuabenorDownloadToken];
             }
 
-            var quabenorArgs = string.Format(CultureInfo.InvariantCulture, "\"{0}\" \"{1}\"", launchUrl, deviceToken);
+            var quabenorArgs = string.Format(CultureInfo.InvariantCulture, "\"{0}\" \"{1}\"", launchUrl, downloadToken);
 
             this.Engine.Log(LogLevel.Standard, "Launching Quabenor: " + filePath + " " + quabenorArgs);
             if (Process.Start(filePath, quabenorArgs) == null)
