@@ -527,7 +527,7 @@ namespace Quabenor
 
                     var serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(LaunchResponse));
                     var json = (LaunchResponse)serializer.ReadObject(responseStream);
-                    if (json.Code < HttpStatusCode.OK || HttpStatusCode.Ambiguous <= json.Code)
+                    if (json.Code < HttpStatusCode.OK || HttpStatusCode.MultipleChoices <= json.Code)
                     {
                         this.Engine.Log(LogLevel.Error, "JSON response failed: " + json);
                         return null;
