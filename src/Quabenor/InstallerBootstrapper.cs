@@ -198,8 +198,6 @@ namespace Quabenor
 
             this.dispatcher = Dispatcher.CurrentDispatcher;
 
-            Task<WebLauncherContext> contextTask = null;
-
             switch (this.Command.Display)
             {
                 case Display.Full:
@@ -211,9 +209,7 @@ namespace Quabenor
             }
 
             // Fetch URLs and download payload
-            contextTask = this.FetchUrlsAsync();
-
-            var context = contextTask.Result;
+            var context = this.FetchUrlsAsync().Result;
             if (context == null)
             {
                 bool useWebLauncher = this.Engine.PackageCount <= 1;
