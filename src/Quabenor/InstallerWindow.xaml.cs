@@ -6,15 +6,15 @@ namespace Quabenor
 {
     public partial class InstallerWindow : Window
     {
-        /// <summary>
-        /// Ends this thread's dispatcher loop only after the Closed handlers have run, so its
-        /// message loop returns.
-        /// </summary>
         public InstallerWindow()
         {
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Ends this thread's dispatcher loop only after the Closed handlers have run, so its
+        /// message loop returns.
+        /// </summary>
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
